@@ -119,7 +119,7 @@ namespace AngelsAndDemons
             double py1 = Math.Min(l1.Y1, l1.Y2);
             double py2 = Math.Max(l1.Y1, l1.Y2);
 
-            if (!(x > px1 && x < px2 && y > py1 && y < py2))
+            if (!(x >= px1 && x <= px2 && y >= py1 && y <= py2))
                 return false;
 
             double qx1 = Math.Min(l2.X1, l2.X2);
@@ -127,7 +127,7 @@ namespace AngelsAndDemons
             double qy1 = Math.Min(l2.Y1, l2.Y2);
             double qy2 = Math.Max(l2.Y1, l2.Y2);
 
-            if (!(x > qx1 && x < qx2 && y > qy1 && y < qy2))
+            if (!(x >= qx1 && x <= qx2 && y >= qy1 && y <= qy2))
                 return false;
 
             return true;
