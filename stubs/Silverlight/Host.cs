@@ -73,16 +73,15 @@ namespace Silverlight
             Run(() =>
             {
                 MouseButtonEventArgs e = new MouseButtonEventArgs(new Point(x, y));
-                Control target = HitTest((FrameworkElement)application.RootVisual, x, y);
+                Control target = Captured as Control ?? HitTest((FrameworkElement)application.RootVisual, x, y);
                 if (move && target != over)
                 {
                     over?.OnMouseLeave(e);
                     target?.OnMouseEnter(e);
                     over = target;
                 }
-                Control receiver = Captured as Control ?? target;
-                if (receiver != null)
-                    raise(receiver, e);
+                if (target != null)
+                    raise(target, e);
             });
         }
 
