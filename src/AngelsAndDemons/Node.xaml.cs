@@ -61,7 +61,7 @@ namespace AngelsAndDemons
             double y = e.GetPosition(Canvas).Y;
 
             lastPosition = new Point(Canvas.GetLeft(this), Canvas.GetTop(this));
-            lastGoodPosition = new Point(lastPosition.X, lastPosition.Y);
+            lastGoodPosition = lastPosition;
             offset = new Point(x - lastPosition.X, y - lastPosition.Y);
 
             e.Handled = true;
@@ -76,13 +76,7 @@ namespace AngelsAndDemons
                 double x = e.GetPosition(Canvas).X - offset.X;
                 double y = e.GetPosition(Canvas).Y - offset.Y;
 
-                double deltaX = x - lastPosition.X;
-                double deltaY = y - lastPosition.Y;
-
-                lastPosition = new Point(lastPosition.X + deltaX, lastPosition.Y + deltaY);
-
-                double lastX = lastPosition.X;
-                double lastY = lastPosition.Y;
+                lastPosition = new Point(x, y);
 
                 if (IsGoodPosition(lastPosition.X, lastPosition.Y))
                 {
@@ -94,9 +88,8 @@ namespace AngelsAndDemons
                     VisualStateManager.GoToState(this, "Normal", false);
                 }
 
-                Canvas.SetLeft(this, lastX);
-                Canvas.SetTop(this, lastY);
-                lastPosition = new Point(lastX, lastY);
+                Canvas.SetLeft(this, lastPosition.X);
+                Canvas.SetTop(this, lastPosition.Y);
 
                 if (PositionChanged != null)
                 {
