@@ -49,7 +49,7 @@ namespace AngelsAndDemons
             bool valid = true;
 
             for (int i = 0; i < Surface.Children.Count; i++)
-                nodeCrosses.Add(!((Node)Surface.Children[i]).IsGoodPosition(Canvas.GetLeft((Node)Surface.Children[i]), Canvas.GetTop((Node)Surface.Children[i])));
+                nodeCrosses.Add(!((Node)Surface.Children[i]).IsGoodPosition(Canvas.GetLeft(Surface.Children[i]), Canvas.GetTop(Surface.Children[i])));
 
             for (int i = 0; i < Overlay.Children.Count; i++)
                 connectorCrosses.Add(false);
@@ -58,7 +58,7 @@ namespace AngelsAndDemons
             {
                 for (int j = i; j < Overlay.Children.Count; j++)
                 {
-                    if (((Connector)Overlay.Children[i]).CrossesOtherConnector(((Connector)Overlay.Children[j])))
+                    if (((Connector)Overlay.Children[i]).CrossesOtherConnector((Connector)Overlay.Children[j]))
                     {
                         connectorCrosses[i] = true;
                         connectorCrosses[j] = true;
@@ -89,7 +89,7 @@ namespace AngelsAndDemons
 
             for (int i = 0; i < Overlay.Children.Count; i++)
             {
-                Connector connector = ((Connector)Overlay.Children[i]);
+                Connector connector = (Connector)Overlay.Children[i];
                 VisualStateManager.GoToState(connector, connectorCrosses[i] ? "Bad" : "Good", true);
 
                 string state = "FromOffToOff";
@@ -103,7 +103,7 @@ namespace AngelsAndDemons
                         state = "FromOffToOn";
                 }
 
-                VisualStateManager.GoToState(((Connector)Overlay.Children[i]), state, true);
+                VisualStateManager.GoToState(connector, state, true);
 
             }
 
